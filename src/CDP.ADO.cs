@@ -1,0 +1,92 @@
+using System;
+using System.Data;
+using EasySoft.LogicaDatos;
+
+
+namespace LogicaDatosRecepcion
+{
+    /// <summary>
+    /// Data access for free-form queries and for saving a whole DataSet inside one transaction.
+    /// </summary>
+    public class ADCDP : ADGenerico
+    {
+        public ADCDP(string aplicacion, string basedatos)
+            : base(aplicacion, basedatos) { }
+
+
+        
+        /// <summary>
+        /// Returns null, not an empty table, when the query fails, so callers must check for null.
+        /// </summary>
+        public DataTable EjecutarSQL(string sentence, string tabla)
+        {
+            DataTable tbl = new DataTable(tabla);
+
+            try
+            {
+                this.ComandoSelect = this.CrearComando(sentence, CommandType.Text);
+
+                this.Recuperar(tbl);
+
+                return tbl;
+            }
+            catch (Exception ex) { Exception exc = new Exception(ex.Message); return null; }
+        }
+
+        /// <summary>
+        /// Returns true only after every table saved and the transaction committed; the connection
+        /// is closed either way.
+        /// </summary>
+        public bool grabar(DataSet obj)
+        {
+            IDbTransaction tr = this.CrearTransaccion();
+            
+            try
+            {
+                foreach (DataTable tabla in obj.Tables)
+                    this.Grabar(tabla);
+                tr.Commit();
+                return true;
+            }
+            catch (Exception)
+            {
+                // Any failure on any table undoes the tables already saved.
+                if (tr != null) tr.Rollback();
+                return false;
+            }
+            finally
+            {
+                if (tr != null)
+                {
+                    if (tr.Connection != null) tr.Connection.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Leaves the transaction open, uncommitted and with its connection unclosed, for the
+        /// caller to commit or roll back; null means a table failed to save.
+        /// </summary>
+        public IDbTransaction grabarcnTR(DataSet obj)
+        {
+            IDbTransaction tr = this.CrearTransaccion();
+
+            try
+            {
+                DataTable tb = null;
+                for (int i = 0; i < obj.Tables.Count; i++)
+                {
+                    tb = obj.Tables[i];
+                    this.Grabar(tb);
+                }
+                return tr;
+            }
+            
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+    }
+}
