@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using System.Diagnostics;
-using ValdaLor.LogicaDatos;
-using ValdaLor.Excepciones;
+using EasySoft.LogicaDatos;
+using EasySoft.Excepciones;
 using System.Data.SqlClient;
 using Microsoft.VisualBasic;
 
@@ -2104,7 +2104,7 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                throw new ValdaLor.Excepciones.EasyExcepcion("Error al Grabar ", e);
+                throw new EasySoft.Excepciones.EasyExcepcion("Error al Grabar ", e);
             }
            
         }
@@ -2195,7 +2195,7 @@ namespace LogicaDatosRecepcion
 
                 if (ts != null)
                     ts.Rollback();
-                throw new ValdaLor.Excepciones.EasyExcepcion("Error al Grabar ", e);
+                throw new EasySoft.Excepciones.EasyExcepcion("Error al Grabar ", e);
             }
        }
 
