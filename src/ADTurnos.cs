@@ -16,10 +16,10 @@ namespace LogicaDatosRecepcion
     public ADTurnos(string aplicacion, string basedatos):
       base(aplicacion,basedatos)
     {
-      // The connection string is fixed here rather than taken from the aplicacion and basedatos
-      // arguments, so ejecutarSql always reaches this server and catalog whatever the base class
-      // is configured with.
-      string conexion="Data Source=203.0.113.10;Initial Catalog=EasyGestionEmpresarial;User ID=sa;Password=<password>;";
+      // The connection string is the program's EasyGestionEmpresarial setting rather than the one
+      // named by basedatos, so ejecutarSql always reaches that catalog whatever the base class is
+      // configured with.
+      string conexion=System.Configuration.ConfigurationManager.ConnectionStrings["EasyGestionEmpresarial"].ConnectionString;
       coneccion = new SqlConnection(conexion);
       
     }
