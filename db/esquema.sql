@@ -277,6 +277,7 @@ CREATE TABLE VOficina (
   Compania nvarchar(10) NOT NULL,
   Sucursal nvarchar(10) NOT NULL,
   Oficina nvarchar(10) NOT NULL,
+  idbodega nvarchar(10),
   Nombre nvarchar(100),
   provincia nvarchar(10),
   canton nvarchar(10),

@@ -131,10 +131,9 @@ namespace LogicaDatosRecepcion
       try
       {
         
-        // Id and description are handled separately, so a description given without an id produces
-        // an "and" with no preceding WHERE, the query fails and the method returns null.
+        // Without an id, the description filter starts the WHERE.
         if (!descripcion.Equals(""))
-          descripcion=" and descripcion like '"+Escapar(descripcion)+"%'";
+          descripcion=(idavance.Equals("")?" where":" and")+" descripcion like '"+Escapar(descripcion)+"%'";
         if (!idavance.Equals(""))
           idavance=" where IDMINAVANCES ='"+Escapar(idavance)+"'";
         
@@ -227,12 +226,13 @@ namespace LogicaDatosRecepcion
         
         // The search finds details of other ACTIVE or PENDING targets whose period overlaps the
         // given dates, excluding idavance itself. Each condition checks an endpoint inside the
-        // other range, for example 1–10 against 5–20. The dates go in as text, so their format
+        // other range, for example 1–10 against 5–20, and any one of them is an overlap, so a
+        // period inside another is found too. The dates go in as text, so their format
         // must be one the server parses.
         string sSql="SELECT ad.*,a.descripcion,a.FECHAINICIO,a.FECHAFIN,a.ESTADO FROM dbo.PV_MINAVANCESDETALLES ad WITH(NOLOCK) INNER JOIN dbo.PV_MINAVANCESVALORES a WITH(NOLOCK) " +
           "ON ad.IDMINAVANCES = a.IDMINAVANCES WHERE (a.ESTADO='ACTIVO' OR a.ESTADO='PENDIENTE')  and a.IDMINAVANCES!='"+Escapar(idavance)+"'"+
           "AND (((a.FECHAINICIO BETWEEN '"+fechainicio+"' AND '"+fechafin+"') OR (a.FECHAFIN BETWEEN '"+fechainicio+"' AND '"+fechafin+"')) " +
-          "AND (('"+fechainicio+"' BETWEEN a.FECHAINICIO AND a.FECHAFIN) OR ('"+fechafin+"' BETWEEN a.FECHAINICIO AND " +
+          "OR (('"+fechainicio+"' BETWEEN a.FECHAINICIO AND a.FECHAFIN) OR ('"+fechafin+"' BETWEEN a.FECHAINICIO AND " +
           "a.FECHAFIN)))";
         ComandoSelect=CrearComando(sSql,CommandType.Text);
         Recuperar(dt);

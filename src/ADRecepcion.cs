@@ -690,8 +690,8 @@ namespace LogicaDatosRecepcion
             {
                 // Keeps only the latest active movement per product in the given warehouse.
                 // ROW_NUMBER counts down from the newest fecha_mov and sequence number, and
-                // NUMBER=1 picks the first. The join matches on the sequence number alone, so the
-                // outer rows are any tbl_movinvent rows with that number.
+                // NUMBER=1 picks the first. The sequence number is counted per company, branch,
+                // office and warehouse, so the join also matches the product and that warehouse.
                 string sec = "SELECT k.* FROM dbo.tbl_movinvent as k inner JOIN (" +
                         "            SELECT TOP 100 PERCENT ROW_NUMBER() OVER(PARTITION BY codigo_producto 	ORDER BY codigo_producto,fecha_mov desc,NumeroSecuencialMovimiento desc) "
                              + " AS 'Number',fecha_mov,codigo_producto,NumeroSecuencialMovimiento " +
@@ -701,7 +701,9 @@ namespace LogicaDatosRecepcion
                         " Sucursal='" + Escapar(sucursal) + "' and " +
                         " codigo_producto IN (" + ListaSQL(art) + ") AND Estado='ACTIVO' " +
                         " GROUP  BY fecha_mov,codigo_producto,NumeroSecuencialMovimiento " +
-                        " ORDER BY codigo_producto,fecha_mov desc,NumeroSecuencialMovimiento DESC )N ON k.NumeroSecuencialMovimiento=n.NumeroSecuencialMovimiento AND NUMBER=1 order by k.fecha_mov,k.NumeroSecuencialMovimiento";
+                        " ORDER BY codigo_producto,fecha_mov desc,NumeroSecuencialMovimiento DESC )N ON k.NumeroSecuencialMovimiento=n.NumeroSecuencialMovimiento AND NUMBER=1" +
+                        " AND k.codigo_producto=n.codigo_producto AND k.Oficina='" + Escapar(oficina) + "' AND k.idbodega='" + Escapar(idbodega) + "' AND" +
+                        " k.Compania='" + Escapar(compania) + "' AND k.Sucursal='" + Escapar(sucursal) + "' order by k.fecha_mov,k.NumeroSecuencialMovimiento";
                 this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;
@@ -727,10 +729,9 @@ namespace LogicaDatosRecepcion
             try
             {
                 // The next return number is taken only from the invoices on the latest return date
-                // for this station and warehouse, not from all dates. ISNULL(...,1)+1 makes the
-                // first number 2 when none exist. On error the text "Error" comes back instead of
-                // a number.
-                string sec = "SELECT ISNULL(MAX(mf.numero_factura),1)+1 FROM dbo.tbl_maestrofact mf WITH(NOLOCK) INNER JOIN ("
+                // for this station and warehouse, not from all dates. The first number is 1 when
+                // none exist. On error the text "Error" comes back instead of a number.
+                string sec = "SELECT ISNULL(MAX(mf.numero_factura),0)+1 FROM dbo.tbl_maestrofact mf WITH(NOLOCK) INNER JOIN ("
                    + "	SELECT MAX(f.fecha_factura) AS fecha_factura FROM dbo.tbl_maestrofact f WITH(nolock) WHERE f.tipo_documento='D' AND f.Oficina='" + Escapar(oficina) + "' AND f.Compania='" + Escapar(compania) + "' AND f.Sucursal='" + Escapar(sucursal) + "' AND f.EstacionId='" + Escapar(idpunto) + "' and f.idbodega='" + Escapar(idbodega) + "' "
                    + " )v ON mf.fecha_factura = v.fecha_factura WHERE mf.tipo_documento='D' AND mf.Oficina='" + Escapar(oficina) + "' AND mf.Compania='" + Escapar(compania) + "' AND mf.Sucursal='" + Escapar(sucursal) + "' AND mf.EstacionId='" + Escapar(idpunto) + "' and mf.idbodega='" + Escapar(idbodega) + "'";
                 this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
@@ -832,10 +833,9 @@ namespace LogicaDatosRecepcion
                 if(!condicion)
                 oficinas = "and oficina in (" + ListaSQL(oficinas) + ")";
                 condicion = oficinano.Equals("");
-                // oficinano is wrapped in quotes before ListaSQL. A single code and a comma list
-                // both work, because ListaSQL strips the added outer quotes.
+                // A single code and a comma list both work, quoted or not.
                 if(!condicion)
-                oficinano = "and oficina not in (" + ListaSQL("'" + oficinano + "'") + ")";
+                oficinano = "and oficina not in (" + ListaSQL(oficinano) + ")";
 
 
                 // Only active offices are returned, and 'TOT' is excluded. sel starts as 'False'
@@ -874,7 +874,7 @@ namespace LogicaDatosRecepcion
                 condicion = idbodega.Equals("");
                 if (!condicion)
                     idbodega = "and idbodega = '" + Escapar(idbodega) + "'";
-                sec = "SELECT * FROM dbo.VOficina WITH(nolock) WHERE  " + sucursal + oficina + " ORDER BY Nombre";
+                sec = "SELECT * FROM dbo.VOficina WITH(nolock) WHERE  " + sucursal + oficina + idbodega + " ORDER BY Nombre";
                 this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;
@@ -1827,8 +1827,11 @@ namespace LogicaDatosRecepcion
                     ADCDP ADCdp = new ADCDP("RECEPCION", "CONEXIONBDDCDP");
 
                     // grabarcnTR hands back a transaction that is still open. This method owns it
-                    // from here and must commit or roll it back and close its connection.
+                    // from here and must commit or roll it back and close its connection. Null
+                    // means a CDP table failed to save, and the whole save fails.
                     tsCDP = ADCdp.grabarcnTR(bddCDP);
+                    if (tsCDP == null)
+                        throw new EasyExcepcion("Error al Grabar CDP", null);
                 }
 
                 // The remote call is skipped when ipserver is blank or xml is null. In that case
@@ -1913,6 +1916,8 @@ namespace LogicaDatosRecepcion
                     ADCDP ADCdp = new ADCDP("RECEPCION", "CONEXIONBDDCDP");
 
                     tsCDP = ADCdp.grabarcnTR(bddCDP);
+                    if (tsCDP == null)
+                        throw new EasyExcepcion("Error al Grabar CDP", null);
                 }
 
 
@@ -2002,8 +2007,9 @@ namespace LogicaDatosRecepcion
                 oret = Interaction.CallByName(objPago, "f_LlamadaPreviaCrearCXP", CallType.Method, objArg);      
                 log.WriteEntry("Grabar xml despues de llamar funcion", EventLogEntryType.Warning);
                 // The COM reference is released only on the success path. If the call throws, the
-                // catch does not release it.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(objPago);
+                // catch does not release it. An object that is not COM has nothing to release.
+                if (System.Runtime.InteropServices.Marshal.IsComObject(objPago))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(objPago);
                 // oret.ToString() throws if the component returns nothing. The catch then turns
                 // that into a null result.
                 return oret.ToString();
@@ -2123,9 +2129,8 @@ namespace LogicaDatosRecepcion
             DataTable Tabla = new DataTable("tbl_bodegaproducto");
             try
             {
-                // codigos is wrapped in quotes before ListaSQL. A bare list and an already quoted
-                // list both give the same IN list.
-                string sec = "SELECT * FROM dbo.tbl_bodegaproducto WITH (nolock) WHERE idbodega='" + Escapar(idBodega) + "' AND sucursal='" + Escapar(Sucursal) + "' and  oficina='" + Escapar(Oficina) + "' and codigo in (" + ListaSQL("'" + codigos + "'") + ") and estado='A'";
+                // A bare list and an already quoted list both give the same IN list.
+                string sec = "SELECT * FROM dbo.tbl_bodegaproducto WITH (nolock) WHERE idbodega='" + Escapar(idBodega) + "' AND sucursal='" + Escapar(Sucursal) + "' and  oficina='" + Escapar(Oficina) + "' and codigo in (" + ListaSQL(codigos) + ") and estado='A'";
                 this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;
@@ -2149,7 +2154,7 @@ namespace LogicaDatosRecepcion
             DataTable Tabla = new DataTable("tbl_articulos");
             try
             {
-                string sec = "select * from tbl_articulos with(nolock) where linea!=0 and compania='" + Escapar(compania) + "' and codigo in (" + ListaSQL("'" + codigos + "'") + ")";
+                string sec = "select * from tbl_articulos with(nolock) where linea!=0 and compania='" + Escapar(compania) + "' and codigo in (" + ListaSQL(codigos) + ")";
                 this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;

@@ -84,6 +84,8 @@ namespace LogicaDatosRecepcion
             
             catch (Exception)
             {
+                // The caller gets no transaction to roll back, so it is rolled back here.
+                tr.Rollback();
                 return null;
             }
         }
