@@ -254,6 +254,15 @@ namespace LogicaDatosRecepcion.Tests
       Assert.Equal(1L,Contar("UBICACION","PR_COD","U806",Otra));
       Assert.Equal(1L,Contar("tbl_ordencompra_detalle","numero_orden_compra","P8"));
       Assert.Equal(1L,Contar("tbl_articulos","codigo","A81"));
+
+      // A changed row and a deleted one are saved too.
+      DataTable t=ad.EjecutarSQL("SELECT * FROM RM_RECIBIR_DETALLE_FACTURA","RM_RECIBIR_DETALLE_FACTURA");
+      foreach (DataRow r in t.Rows)
+        if (r["IDRECIBIR"].Equals(802)) r["NUM_FACT"]="G";
+        else if (r["IDRECIBIR"].Equals(803)) r.Delete();
+      Assert.True(ad.grabar(t));
+      Assert.Equal(1L,Contar("RM_RECIBIR_DETALLE_FACTURA","NUM_FACT","G"));
+      Assert.Equal(0L,Contar("RM_RECIBIR_DETALLE_FACTURA","IDRECIBIR",803));
     }
 
     [Fact]
