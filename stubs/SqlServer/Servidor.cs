@@ -85,7 +85,6 @@ namespace SqlServer
               case 0x01: Lote(m,r); break;
               case 0x03: Rpc(m,r); break;
               case 0x0E: Transaccion(m,r); break;
-              case 0x06: r.Done(DONE,0x20,0,0); break;
               default: throw new NotSupportedException("Tipo de paquete no soportado: "+tipo);
             }
           }
@@ -253,7 +252,6 @@ namespace SqlServer
     static object LeerValor(byte[] m, ref int p)
     {
       byte tipo=m[p++];
-      int fijo=tipo==0x30||tipo==0x32 ? 1 : tipo==0x34 ? 2 : tipo==0x38||tipo==0x3B ? 4 : tipo==0x7F||tipo==0x3E||tipo==0x3D ? 8 : -1;
       if (tipo==0xE7||tipo==0xA7||tipo==0xEF||tipo==0xAF)
       {
         int max=BitConverter.ToUInt16(m,p);
@@ -279,24 +277,16 @@ namespace SqlServer
         p+=4;
         return cod.GetString(ms.ToArray());
       }
-      int largo;
+      // The nullable types: maximum length, precision and scale for decimals, then the value.
       byte escala=0;
-      if (fijo>0)
+      p++;
+      if (tipo==0x6A||tipo==0x6C)
       {
-        largo=fijo;
-        tipo=tipo==0x30||tipo==0x34||tipo==0x38||tipo==0x7F ? (byte)0x26 : tipo==0x32 ? (byte)0x68 : tipo==0x3D ? (byte)0x6F : (byte)0x6D;
+        escala=m[p+1];
+        p+=2;
       }
-      else
-      {
-        p++;
-        if (tipo==0x6A||tipo==0x6C)
-        {
-          escala=m[p+1];
-          p+=2;
-        }
-        largo=m[p++];
-        if (largo==0) return null;
-      }
+      int largo=m[p++];
+      if (largo==0) return null;
       int i=p;
       p+=largo;
       switch (tipo)
