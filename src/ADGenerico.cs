@@ -72,7 +72,8 @@ namespace EasySoft.LogicaDatos
     protected void Grabar(DataTable tabla)
     {
       SqlDataAdapter adaptador=new SqlDataAdapter((SqlCommand)CrearComando("SELECT * FROM "+tabla.TableName,CommandType.Text));
-      SqlCommandBuilder constructor=new SqlCommandBuilder(adaptador);
+      // The builder gives the adapter the INSERT, UPDATE and DELETE of the table.
+      new SqlCommandBuilder(adaptador);
       adaptador.Update(tabla);
     }
 

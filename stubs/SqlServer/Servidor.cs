@@ -381,7 +381,7 @@ namespace SqlServer
         return;
       }
       string verbo=Regex.Match(sentencia,@"^\w+").Value.ToUpperInvariant();
-      ushort comando=(ushort)(verbo=="SELECT"||verbo=="WITH" ? 0xC1 : verbo=="INSERT" ? 0xC3 : verbo=="DELETE" ? 0xC4 : verbo=="UPDATE" ? 0xC5 : 0);
+      ushort comando=(ushort)(verbo=="SELECT" ? 0xC1 : verbo=="INSERT" ? 0xC3 : verbo=="DELETE" ? 0xC4 : verbo=="UPDATE" ? 0xC5 : 0);
       using (SqliteCommand c=new SqliteCommand(Traductor.Traducir(sentencia),bd))
       {
         foreach (KeyValuePair<string,object> par in parametros)
@@ -717,7 +717,7 @@ namespace SqlServer
       Match m=Regex.Match(sql,@"\bCONVERT\s*\(",I);
       while (m.Success)
       {
-        if (Dividir(sql.Substring(0,m.Index)+"x").Count>0 && EnLiteral(sql,m.Index)) { m=m.NextMatch(); continue; }
+        if (EnLiteral(sql,m.Index)) { m=m.NextMatch(); continue; }
         List<string> args=new List<string>();
         int nivel=0, inicio=m.Index+m.Length, i=inicio;
         for (; i<sql.Length; i++)
