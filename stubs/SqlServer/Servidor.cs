@@ -435,6 +435,8 @@ namespace SqlServer
     {
       int n=esquema.Rows.Count;
       char[] tipos=new char[n];
+      string[] tablaDe=new string[n];
+      bool[] claves=new bool[n];
       List<string> tablas=new List<string>();
       for (int i=0; i<n; i++)
       {
@@ -460,27 +462,24 @@ namespace SqlServer
         if (tipos[i]=='S')
           foreach (object[] f in filas)
             if (Convert.ToString(f[i],inv).Length>4000) tipos[i]='M';
-        string tabla=Convert.ToString(col["BaseTableName"]);
-        if (tabla!="" && !tablas.Contains(tabla)) tablas.Add(tabla);
+        tablaDe[i]=Convert.ToString(col["BaseTableName"]);
+        if (tablaDe[i]=="") continue;
+        if (!tablas.Contains(tablaDe[i])) tablas.Add(tablaDe[i]);
+        // The key flag, from SQLite's own table metadata.
+        if (browse)
+          using (SqliteCommand c=new SqliteCommand("SELECT pk FROM pragma_table_info(@t) WHERE name=@c COLLATE NOCASE",bd))
+          {
+            c.Parameters.Add(new SqliteParameter("@t",tablaDe[i]));
+            c.Parameters.Add(new SqliteParameter("@c",Convert.ToString(col["BaseColumnName"])));
+            claves[i]=Convert.ToInt64(c.ExecuteScalar() ?? 0L)>0;
+          }
       }
-      // The key flag, from SQLite's own table metadata.
-      bool[] claves=new bool[n];
-      for (int i=0; browse && i<n; i++)
-        using (SqliteCommand c=new SqliteCommand("SELECT pk FROM pragma_table_info(@t) WHERE name=@c COLLATE NOCASE",bd))
-        {
-          c.Parameters.Add(new SqliteParameter("@t",Convert.ToString(esquema.Rows[i]["BaseTableName"])));
-          c.Parameters.Add(new SqliteParameter("@c",Convert.ToString(esquema.Rows[i]["BaseColumnName"])));
-          claves[i]=Convert.ToInt64(c.ExecuteScalar() ?? 0L)>0;
-        }
       r.Byte(0x81);
       r.UShort(n);
       for (int i=0; i<n; i++)
       {
-        DataRow col=esquema.Rows[i];
-        bool baseCol=Convert.ToString(col["BaseTableName"])!="";
-        bool clave=claves[i];
         r.Int(0);
-        r.UShort(baseCol ? (clave ? 0x400D : 0x000D) : 0x0001);
+        r.UShort(tablaDe[i]=="" ? 0x0001 : claves[i] ? 0x400D : 0x000D);
         switch (tipos[i])
         {
           case 'I': r.Bytes(new byte[]{0x26,4}); break;
@@ -494,7 +493,7 @@ namespace SqlServer
             r.Bytes(intercalacion);
             break;
         }
-        r.Bytes(Respuesta.BVarchar((string)col["ColumnName"]));
+        r.Bytes(Respuesta.BVarchar((string)esquema.Rows[i]["ColumnName"]));
       }
       if (browse)
       {
@@ -512,12 +511,11 @@ namespace SqlServer
         for (int i=0; i<n; i++)
         {
           DataRow col=esquema.Rows[i];
-          string tabla=Convert.ToString(col["BaseTableName"]);
           string nombre=Convert.ToString(col["BaseColumnName"]);
-          bool distinto=tabla!="" && nombre!=(string)col["ColumnName"];
+          bool distinto=tablaDe[i]!="" && nombre!=(string)col["ColumnName"];
           ms.WriteByte((byte)(i+1));
-          ms.WriteByte((byte)(tablas.IndexOf(tabla)+1));
-          ms.WriteByte((byte)((tabla=="" ? 0x04 : 0)|(claves[i] ? 0x08 : 0)|(distinto ? 0x20 : 0)));
+          ms.WriteByte((byte)(tablas.IndexOf(tablaDe[i])+1));
+          ms.WriteByte((byte)((tablaDe[i]=="" ? 0x04 : 0)|(claves[i] ? 0x08 : 0)|(distinto ? 0x20 : 0)));
           if (distinto)
           {
             byte[] b=Respuesta.BVarchar(nombre);
