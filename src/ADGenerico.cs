@@ -56,13 +56,41 @@ namespace EasySoft.LogicaDatos
 
     /// <summary>
     /// Abre la conexion si esta cerrada y comienza una transaccion, que usan los comandos siguientes.
+    /// La transaccion devuelta conserva su Connection despues de confirmarse o deshacerse, para que
+    /// quien la termina pueda cerrarla.
     /// </summary>
     protected IDbTransaction CrearTransaccion()
     {
       if (conexion.State!=ConnectionState.Open)
         conexion.Open();
       transaccion=conexion.BeginTransaction();
-      return transaccion;
+      return new Transaccion(transaccion,conexion);
+    }
+
+    /// <summary>
+    /// Una SqlTransaction terminada devuelve null en Connection; esta conserva la conexion. Deshacer
+    /// una transaccion ya terminada no hace nada, asi que un catch puede deshacer lo que siga abierto.
+    /// </summary>
+    private class Transaccion : IDbTransaction
+    {
+      private SqlTransaction transaccion;
+      private SqlConnection conexion;
+
+      public Transaccion(SqlTransaction transaccion, SqlConnection conexion)
+      {
+        this.transaccion=transaccion;
+        this.conexion=conexion;
+      }
+
+      public IDbConnection Connection { get { return conexion; } }
+      public IsolationLevel IsolationLevel { get { return transaccion.IsolationLevel; } }
+      public void Commit() { transaccion.Commit(); }
+      public void Rollback()
+      {
+        if (transaccion.Connection!=null)
+          transaccion.Rollback();
+      }
+      public void Dispose() { transaccion.Dispose(); }
     }
 
     /// <summary>
