@@ -263,8 +263,8 @@ namespace LogicaDatosRecepcion
     }
 
     /// <summary>
-    /// The transaction is returned without being committed, and on failure it is neither rolled
-    /// back nor closed; the caller owns committing, rolling back and closing it.
+    /// The transaction is returned without being committed; the caller owns committing, rolling
+    /// back and closing it. On failure the caller gets null, so it is rolled back and closed here.
     /// </summary>
     public IDbTransaction grabarubiart(DataTable dtubicacionArt)
     {
@@ -278,7 +278,8 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception e)
       { 
-        
+        transaccion.Rollback();
+        transaccion.Connection.Close();
         return null;
       }
       

@@ -65,7 +65,8 @@ namespace LogicaDatosRecepcion
 
         /// <summary>
         /// Leaves the transaction open, uncommitted and with its connection unclosed, for the
-        /// caller to commit or roll back; null means a table failed to save.
+        /// caller to commit or roll back; null means a table failed to save, and then the
+        /// transaction is rolled back and its connection closed here.
         /// </summary>
         public IDbTransaction grabarcnTR(DataSet obj)
         {
@@ -84,8 +85,9 @@ namespace LogicaDatosRecepcion
             
             catch (Exception)
             {
-                // The caller gets no transaction to roll back, so it is rolled back here.
+                // The caller gets no transaction to roll back, so it is rolled back and closed here.
                 tr.Rollback();
+                tr.Connection.Close();
                 return null;
             }
         }

@@ -111,5 +111,13 @@ namespace LogicaDatosRecepcion.Tests
       Assert.Equal(0L,Contar("tbl_ciudad","descripcion","Ciudad 25",Cdp));
       Assert.Equal(0L,Contar("UBICACION","PR_COD","U25",Otra));
     }
+
+    [Fact]
+    public void UbicacionFallidaNoRetieneLaBase()
+    {
+      Assert.Null(new ADTransporte("RECEPCION",Otra).grabarubiart(Filas(Otra,"UBICACION","PR_COD,UB_DETAL",F("U27","A"),F("U27","A"))));
+      Assert.True(new ADTransporte("RECEPCION",Otra).grabar(Conjunto(Filas(Otra,"UBICACION","PR_COD,UB_DETAL",F("U28","A")))));
+      Assert.Equal(0L,Contar("UBICACION","PR_COD","U27",Otra));
+    }
   }
 }
