@@ -2190,9 +2190,10 @@ namespace LogicaDatosRecepcion
                     // The table of removed articles is only saved when it has rows.
                     if (tblArticuloActElim.Rows.Count > 0)
                         this.Grabar(tblArticuloActElim);
-                    ts.Commit();
 
                 }
+                // With no header rows nothing was saved, and the empty transaction is committed too.
+                ts.Commit();
                 return true;
             }
             catch (Exception e)
@@ -2201,6 +2202,12 @@ namespace LogicaDatosRecepcion
                 if (ts != null)
                     ts.Rollback();
                 throw new EasySoft.Excepciones.EasyExcepcion("Error al Grabar ", e);
+            }
+            finally
+            {
+                if (ts != null)
+                    if (ts.Connection != null)
+                        ts.Connection.Close();
             }
        }
 

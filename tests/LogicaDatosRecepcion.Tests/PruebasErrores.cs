@@ -119,5 +119,16 @@ namespace LogicaDatosRecepcion.Tests
       Assert.True(new ADTransporte("RECEPCION",Otra).grabar(Conjunto(Filas(Otra,"UBICACION","PR_COD,UB_DETAL",F("U28","A")))));
       Assert.Equal(0L,Contar("UBICACION","PR_COD","U27",Otra));
     }
+
+    [Fact]
+    public void CadaGrabacionCierraSuConexion()
+    {
+      // More saves than the connection pool holds (100), each by a new object that is kept alive,
+      // so only closing hands a connection back; with no header rows nothing is saved.
+      DataSet pedido=Conjunto(Filas("tbl_ordencompra","numero_orden_compra",new object[0][]),Filas("tbl_ordencompra_detalle","tipo",new object[0][]));
+      DataSet articulos=Conjunto(Filas("tbl_articulos","compania",new object[0][]),Filas("tbl_bodegaproducto","compania",new object[0][]));
+      foreach (ADRecepcion ad in Enumerable.Range(0,101).Select(i => Recepcion()).ToArray())
+        Assert.True(ad.grabarPedidosTiniValdaLor(pedido,articulos));
+    }
   }
 }
