@@ -1996,20 +1996,17 @@ namespace LogicaDatosRecepcion
                 EventLog.CreateEventSource("RECEPCION", "Application");
             log.Source = "RECEPCION";
             Object oret;
+            Object objPago = null;
             try
             {
             Object[] objArg = ObtenerArgumentosXML(XML);
             if (objArg != null)
             {
                 log.WriteEntry("Grabar xml antes de instanciar", EventLogEntryType.Warning);
-                Object objPago = Interaction.CreateObject("CM_EasyGestion.clsPagos", ip_servidor);
+                objPago = Interaction.CreateObject("CM_EasyGestion.clsPagos", ip_servidor);
                 log.WriteEntry("Grabar xml despues de instancias y antes de llamar funcion", EventLogEntryType.Warning);
                 oret = Interaction.CallByName(objPago, "f_LlamadaPreviaCrearCXP", CallType.Method, objArg);      
                 log.WriteEntry("Grabar xml despues de llamar funcion", EventLogEntryType.Warning);
-                // The COM reference is released only on the success path. If the call throws, the
-                // catch does not release it. An object that is not COM has nothing to release.
-                if (System.Runtime.InteropServices.Marshal.IsComObject(objPago))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(objPago);
                 // oret.ToString() throws if the component returns nothing. The catch then turns
                 // that into a null result.
                 return oret.ToString();
@@ -2024,6 +2021,13 @@ namespace LogicaDatosRecepcion
                 log.WriteEntry("Grabar xml "+e.Message, EventLogEntryType.Warning);
                 return null;
             
+            }
+            finally
+            {
+                // The COM reference is released whether the call succeeded or threw. An object
+                // that is not COM has nothing to release.
+                if (objPago != null && System.Runtime.InteropServices.Marshal.IsComObject(objPago))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(objPago);
             }
         }
         /// <summary>
