@@ -64,7 +64,7 @@ namespace EasySoft.LogicaDatos
       if (conexion.State!=ConnectionState.Open)
         conexion.Open();
       transaccion=conexion.BeginTransaction();
-      return new Transaccion(transaccion,conexion);
+      return new Transaccion(transaccion);
     }
 
     /// <summary>
@@ -76,10 +76,10 @@ namespace EasySoft.LogicaDatos
       private SqlTransaction transaccion;
       private SqlConnection conexion;
 
-      public Transaccion(SqlTransaction transaccion, SqlConnection conexion)
+      public Transaccion(SqlTransaction transaccion)
       {
         this.transaccion=transaccion;
-        this.conexion=conexion;
+        conexion=transaccion.Connection;
       }
 
       public IDbConnection Connection { get { return conexion; } }
