@@ -30,7 +30,7 @@ namespace LogicaDatosRecepcion
 
                 return tbl;
             }
-            catch (Exception ex) { Exception exc = new Exception(ex.Message); return null; }
+            catch (Exception ex) { return null; }
         }
 
         /// <summary>

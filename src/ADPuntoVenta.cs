@@ -64,7 +64,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -80,7 +79,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -121,7 +119,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -147,7 +144,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -165,7 +161,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -187,7 +182,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -211,7 +205,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -240,7 +233,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }

@@ -47,7 +47,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -63,7 +62,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -95,7 +93,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -126,7 +123,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -161,7 +157,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
 
@@ -188,7 +183,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
 
@@ -206,7 +200,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -223,7 +216,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -269,7 +261,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -285,7 +276,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -303,7 +293,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -319,7 +308,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -340,7 +328,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -360,7 +347,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -405,7 +391,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -432,7 +417,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -459,7 +443,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
 
@@ -483,7 +466,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
 
@@ -511,7 +493,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -533,7 +514,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -555,7 +535,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -578,7 +557,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -601,7 +579,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return -1;
             }
         }
@@ -627,7 +604,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -650,7 +626,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -670,7 +645,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -710,7 +684,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -740,7 +713,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return "Error";
             }
         }
@@ -762,7 +734,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -786,7 +757,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -808,7 +778,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -847,7 +816,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -881,7 +849,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -905,7 +872,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -926,7 +892,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -943,7 +908,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -965,7 +929,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return "Error";
             }
         }
@@ -1026,7 +989,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
         }
@@ -1047,7 +1009,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1074,7 +1035,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return -1;
             }
         }
@@ -1103,7 +1063,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return -1;
             }
         }
@@ -1149,7 +1108,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1473,7 +1431,6 @@ namespace LogicaDatosRecepcion
                 Tabla.Columns.Add("codigo");
                 Tabla.Columns.Add("mensaje");
                 Tabla.Rows.Add("001", e.Message);
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1497,7 +1454,6 @@ namespace LogicaDatosRecepcion
                 Tabla.Columns.Add("codigo");
                 Tabla.Columns.Add("mensaje");
                 Tabla.Rows.Add("001", e.Message);
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1531,7 +1487,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1559,7 +1514,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1590,7 +1544,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1616,7 +1569,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 // On failure a warning is written to the Application log under RECEPCION and the
                 // empty table is returned.
                 EventLog log = new EventLog();
@@ -1648,7 +1600,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -1669,7 +1620,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -2141,7 +2091,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return null;
             }
             
@@ -2165,7 +2114,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
 
@@ -2239,7 +2187,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                return 0;
             }
         }
@@ -2264,7 +2211,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -2289,7 +2235,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return Tabla;
             }
         }
@@ -2315,7 +2260,6 @@ namespace LogicaDatosRecepcion
             }
             catch (Exception e)
             {
-                Exception x = new Exception(e.Message);
                 return 0;
             }
         }

@@ -64,7 +64,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -85,7 +84,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -101,7 +99,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -117,7 +114,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -133,7 +129,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -151,7 +146,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         // -1 marks a failure and cannot clash with a real number, since valid results are always
         // at least 1.
         return -1;
@@ -169,7 +163,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -186,7 +179,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -214,7 +206,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }

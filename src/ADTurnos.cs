@@ -83,7 +83,6 @@ namespace LogicaDatosRecepcion
       {
         // Any failure ends as a null result, so callers must check for null before reading the
         // table.
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -99,7 +98,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -167,7 +165,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }
@@ -198,7 +195,6 @@ namespace LogicaDatosRecepcion
       }
       catch (Exception ex)
       {
-        Exception error=new Exception(ex.Message);
         return null;
       }
     }

@@ -40,7 +40,7 @@ namespace LogicaDatosRecepcion
 
                 return tbl;
             }
-            catch (Exception ex) { Exception exc = new Exception(ex.Message); return null; }
+            catch (Exception ex) { return null; }
 
         }
 
@@ -67,7 +67,7 @@ namespace LogicaDatosRecepcion
 
                 return tbl;
             }
-            catch (Exception ex) { Exception exc = new Exception(ex.Message); return null; }
+            catch (Exception ex) { return null; }
 
         }
 
