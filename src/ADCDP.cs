@@ -74,11 +74,9 @@ namespace LogicaDatosRecepcion
 
             try
             {
-                DataTable tb = null;
                 for (int i = 0; i < obj.Tables.Count; i++)
                 {
-                    tb = obj.Tables[i];
-                    this.Grabar(tb);
+                    this.Grabar(obj.Tables[i]);
                 }
                 return tr;
             }

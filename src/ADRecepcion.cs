@@ -1152,13 +1152,11 @@ namespace LogicaDatosRecepcion
             // Tables are saved in the order they appear in obj.Tables. Parents must come before
             // children in the DataSet for inserts that depend on them.
             IDbTransaction ts = CrearTransaccion();
-            DataTable dt = null;
             try
             {
                 for (int i = 0; i < obj.Tables.Count; i++)
                 {
-                    dt = obj.Tables[i];
-                    this.Grabar(dt);
+                    this.Grabar(obj.Tables[i]);
                 }
 
                 ts.Commit();
@@ -1190,18 +1188,15 @@ namespace LogicaDatosRecepcion
             // The single table is saved before the DataSet's tables. obj may be null, in which
             // case only dtTable is saved.
             IDbTransaction ts = CrearTransaccion();
-            DataTable dt;
             try
             {
 
                 this.Grabar(dtTable);
-                dt = null;
                 if (obj != null)
                 {
                     for (int i = 0; i < obj.Tables.Count; i++)
                     {
-                        dt = obj.Tables[i];
-                        this.Grabar(dt);
+                        this.Grabar(obj.Tables[i]);
                     }
                 }
 
@@ -1237,19 +1232,16 @@ namespace LogicaDatosRecepcion
             // The header is saved before the detail, and both before the extra tables. A null obj
             // is allowed.
             IDbTransaction ts = CrearTransaccion();
-            DataTable dt;
             try
             {
 
                 this.Grabar(dtTableCab);
                 this.Grabar(dtTableDet);
-                dt = null;
                 if (obj != null)
                 {
                     for (int i = 0; i < obj.Tables.Count; i++)
                     {
-                        dt = obj.Tables[i];
-                        this.Grabar(dt);
+                        this.Grabar(obj.Tables[i]);
                     }
                 }
 
@@ -1318,20 +1310,16 @@ namespace LogicaDatosRecepcion
 
         public Boolean grabar(DataTable dtTableCab, DataTable dtTableDet, IDbTransaction trs, DataSet obj)
         {
-            IDbTransaction trs2 = trs;
             IDbTransaction ts = CrearTransaccion();
-            DataTable dt;
             try
             {
                 this.Grabar(dtTableCab);
                 this.Grabar(dtTableDet);
-                dt = null;
                 if (obj != null)
                 {
                     for (int i = 0; i < obj.Tables.Count; i++)
                     {
-                        dt = obj.Tables[i];
-                        this.Grabar(dt);
+                        this.Grabar(obj.Tables[i]);
                     }
                 }
                 // trs is committed first, so a failure in ts.Commit() can no longer undo what trs
@@ -1851,10 +1839,8 @@ namespace LogicaDatosRecepcion
         {
             IDbTransaction ts = CrearTransaccion();
             IDbTransaction tsCDP = null;
-            IDbTransaction trs2 = null;           
             try
             {
-                trs2 = trns;
                 //grabar valdalor
                 foreach (DataTable dt in bddeasy.Tables)
                 {
@@ -1888,8 +1874,8 @@ namespace LogicaDatosRecepcion
                             ts.Rollback();
                         if (tsCDP != null)
                             tsCDP.Rollback();
-                        if (trs2 != null)
-                            trs2.Rollback();
+                        if (trns != null)
+                            trns.Rollback();
                         return false;
                     }
                     log.WriteEntry("Despues de grabar lo de Ramiro ",EventLogEntryType.Warning);
@@ -1901,8 +1887,8 @@ namespace LogicaDatosRecepcion
                 ts.Commit();
                 if (tsCDP != null)
                     tsCDP.Commit();
-                if (trs2 != null)
-                    trs2.Commit();
+                if (trns != null)
+                    trns.Commit();
 
                 return true;
             }
@@ -1913,8 +1899,8 @@ namespace LogicaDatosRecepcion
                     ts.Rollback();
                 if (tsCDP != null)
                     tsCDP.Rollback();
-                if (trs2 != null)
-                    trs2.Rollback();
+                if (trns != null)
+                    trns.Rollback();
 
                 return false;
             }
@@ -1926,9 +1912,9 @@ namespace LogicaDatosRecepcion
                 if (tsCDP != null)
                     if (tsCDP.Connection != null)
                         tsCDP.Connection.Close();
-                if (trs2 != null)
-                    if (trs2.Connection != null)
-                        trs2.Connection.Close();
+                if (trns != null)
+                    if (trns.Connection != null)
+                        trns.Connection.Close();
             }
         }
 

@@ -216,13 +216,11 @@ namespace LogicaDatosRecepcion
       try
       {
 
-        DataTable dt = null;
         // Tables are saved in the DataSet's own order, so parent tables must come before their
         // children.
         for (int i = 0; i < obj.Tables.Count; i++)
         {
-          dt = obj.Tables[i];
-          Grabar(dt);                        
+          Grabar(obj.Tables[i]);
         }
 
         
