@@ -1517,7 +1517,7 @@ namespace LogicaDatosRecepcion
             DataTable Tabla = new DataTable("tbl_tipomov");
             try
             {
-                string where;
+                string sec;
                 Boolean bTipoMovi = tipo_movimiento.Equals("");
                 if (!bTipoMovi)
                     tipo_movimiento = " AND TIPO_MOV='" + Escapar(tipo_movimiento) + "'";
@@ -1525,8 +1525,8 @@ namespace LogicaDatosRecepcion
                 if (!bTipoMovi)
                     descripcion = " AND descripcion like'" + Escapar(descripcion) + "%'";
 
-                where = "SELECT * FROM dbo.tbl_tipomov WITH(NOLOCK) WHERE ESTADO in('ACTIVO','INACTIVO') " + tipo_movimiento + descripcion+" ORDER BY DESCRIPCION";
-                this.ComandoSelect = this.CrearComando(where, CommandType.Text);
+                sec = "SELECT * FROM dbo.tbl_tipomov WITH(NOLOCK) WHERE ESTADO in('ACTIVO','INACTIVO') " + tipo_movimiento + descripcion+" ORDER BY DESCRIPCION";
+                this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;
             }
@@ -1545,13 +1545,13 @@ namespace LogicaDatosRecepcion
             DataTable Tabla = new DataTable("tbl_tipomov");
             try
             {
-                string where;
-                where = "SELECT * FROM dbo.tbl_tipomov WITH(NOLOCK) WHERE ESTADO='ACTIVO' ";
+                string sec;
+                sec = "SELECT * FROM dbo.tbl_tipomov WITH(NOLOCK) WHERE ESTADO='ACTIVO' ";
                 Boolean bTipoMovi = tipo_movimiento.Equals("");
                 if (!bTipoMovi)
-                    where = where + " AND TIPO_MOV='" + Escapar(tipo_movimiento) + "'";
-                                where += " ORDER BY DESCRIPCION ";
-                this.ComandoSelect = this.CrearComando(where, CommandType.Text);
+                    sec = sec + " AND TIPO_MOV='" + Escapar(tipo_movimiento) + "'";
+                sec += " ORDER BY DESCRIPCION ";
+                this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;
             }
@@ -1576,13 +1576,13 @@ namespace LogicaDatosRecepcion
             DataTable Tabla = new DataTable("tbl_tipomov");
             try
             {
-                string where;
-                where = "SELECT 'False' seleccionado, * FROM dbo.tbl_tipomov WITH(NOLOCK) WHERE ESTADO='ACTIVO' ";
+                string sec;
+                sec = "SELECT 'False' seleccionado, * FROM dbo.tbl_tipomov WITH(NOLOCK) WHERE ESTADO='ACTIVO' ";
                 Boolean bTipoMovi = tipo_movimiento.Equals("");
                 if (!bTipoMovi)
-                    where = where + " AND TIPO_MOV='" + Escapar(tipo_movimiento) + "'";
-                where += " ORDER BY DESCRIPCION ";
-                this.ComandoSelect = this.CrearComando(where, CommandType.Text);
+                    sec = sec + " AND TIPO_MOV='" + Escapar(tipo_movimiento) + "'";
+                sec += " ORDER BY DESCRIPCION ";
+                this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;
             }
@@ -1692,15 +1692,15 @@ namespace LogicaDatosRecepcion
             DataTable Tabla = new DataTable("tbl_bodegaproducto");
             try
             {
-                string where;
-                where = "SELECT * FROM dbo.tbl_bodegaproducto WHERE compania='" + Escapar(compania) + "' and sucursal='" + Escapar(sucursal) + "' and oficina='" + Escapar(oficina) + "' and idbodega='" + Escapar(idbodega) + "' ";
+                string sec;
+                sec = "SELECT * FROM dbo.tbl_bodegaproducto WHERE compania='" + Escapar(compania) + "' and sucursal='" + Escapar(sucursal) + "' and oficina='" + Escapar(oficina) + "' and idbodega='" + Escapar(idbodega) + "' ";
 
                 // The literal '' (two quotes) means "no article filter" and returns every product
                 // in the warehouse. An empty string instead filters on an empty code.
                 Boolean barti = articulos.Equals("''");
                 if(!barti)
-                where += " AND codigo IN (" + ListaSQL(articulos) + ")";
-                this.ComandoSelect = this.CrearComando(where, CommandType.Text);
+                sec += " AND codigo IN (" + ListaSQL(articulos) + ")";
+                this.ComandoSelect = this.CrearComando(sec, CommandType.Text);
                 this.Recuperar(Tabla);
                 return Tabla;
             }
