@@ -1089,10 +1089,10 @@ namespace LogicaDatosRecepcion
                 {
                     sec = sec + "and codigo='" + Escapar(codigo) + "' ";
                 }
-                bexiste = !(cla.Trim() != "");
+                bexiste = cla.Trim().Equals("");
                 if (!bexiste)
                     sec = sec + " and clase='" + Escapar(cla) + "' ";
-                bexiste = !(lin.Trim() != "");
+                bexiste = lin.Trim().Equals("");
                 if (!bexiste)
                     sec = sec + " and linea='" + Escapar(lin) + "'";
                 bexiste = !kit;
